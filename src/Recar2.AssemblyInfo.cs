@@ -1,0 +1,33 @@
+using System;
+using System.Reflection;
+
+[assembly: Recar2.AssemblyTimeStamp("16.11.2019 17:16:34","07.11.2019 18:20:17")]
+
+namespace Recar2
+{
+    [AttributeUsage(AttributeTargets.Assembly)]
+    internal sealed class AssemblyTimeStampAttribute : Attribute
+    {
+        public DateTime? CompileTimeStamp
+        {
+            get;
+        }
+
+        public DateTime? CommitTimeStamp
+        {
+            get;
+        }
+
+        public AssemblyTimeStampAttribute(DateTime compileTimeStamp, DateTime commitTimeStamp)
+        {
+            CompileTimeStamp = compileTimeStamp;
+            CommitTimeStamp = commitTimeStamp;
+        }
+
+        public AssemblyTimeStampAttribute(string compileDate, string commitDate)
+        {
+            CompileTimeStamp = DateTime.TryParse(compileDate, out DateTime dt) ? dt : (DateTime?)null;
+            CommitTimeStamp = DateTime.TryParse(commitDate, out dt) ? dt : (DateTime?)null;
+        }
+    }
+}

@@ -1,0 +1,122 @@
+#region Using Directives
+
+using System;
+using System.Runtime.InteropServices;
+using JetBrains.Annotations;
+using Mallenom.Properties;
+using Mallenom.Setup.Controls;
+using Mallenom.Setup.Settings;
+using Mallenom.Verify;
+
+#endregion
+
+namespace Recar2
+{
+	[PublicAPI]
+	[ComVisible(false)]
+	public class Setting<T> : BaseSetting<T>, IIntervalSetting<T>
+	{
+		/// <summary>
+		/// Neither event is raised in this class, because Minimum, Maximum and Step only change
+		/// here at construction.
+		/// </summary>
+		public event EventHandler MinMaxChanged;
+		public event EventHandler StepChanged;
+		
+		private T _value;
+		private readonly Func<T> _f1;
+		private readonly Action<T> _a1;
+
+		public T Minimum { get; private set; }
+
+		public T Maximum { get; private set; }
+
+		/// <summary>
+		/// When a getter is given it always takes over from the stored field; reading and writing
+		/// can therefore use different sources if only one delegate is set.
+		/// </summary>
+		public T Value
+		{
+			get { return _f1 == null ? _value : _f1(); }
+			set
+			{
+				// Throws before any write when the setting is read-only, so neither the setter nor
+				// the field changes.
+				State.IsFalse(ReadOnly, "Setting is read-only.");
+				if (_a1 != null)
+					_a1(value);
+				else
+					_value = value;
+			}
+		}
+
+		/// <summary>
+		/// Never assigned, so it stays default(T).
+		/// </summary>
+		public T Step { get; private set; }
+
+		#region Constructors
+
+		internal Setting(string name, T minimum, T maximum, T @default, Func<T> f, Action<T> a)
+			: base(name, name, null, false, @default)
+		{
+			Minimum = minimum;
+			Maximum = maximum;
+			_f1 = f;
+			_a1 = a;
+		}
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// Every value is accepted, even one outside Minimum and Maximum.
+		/// </summary>
+		public override bool ValidateValue(T value)
+		{
+			return true;
+		}
+
+		public object GetMinimum()
+		{
+			return Minimum;
+		}
+
+		public object GetMaximum()
+		{
+			return Maximum;
+		}
+
+		public object GetStep()
+		{
+			// Always default(T), e.g. 0 for numbers, regardless of Step.
+			return default(T);
+		}
+
+		protected override SettingControlOptions CreateDefaultSettingControlOptions()
+		{
+			return new SettingControlOptions(new StubProvider());
+		}
+
+		public override string ToString()
+		{
+			// Throws NullReferenceException when T is a reference type and Value is null.
+			return Value.ToString();
+		}
+
+        #endregion
+
+        #region Internals
+
+        private sealed class StubProvider : ISettingControlProvider
+        {
+            public BaseSettingControl CreateSettingControl(Mallenom.Setup.Settings.INamedParameter parameter, SettingControlOptions options)
+            {
+                return null;
+            }
+        }
+
+        #endregion
+	}
+}
