@@ -10,7 +10,6 @@ using Mallenom.AppServices;
 using Mallenom.AppUtility;
 using Mallenom.Diagnostics;
 using Mallenom.Diagnostics.Logs;
-using Mallenom.Framework;
 using Mallenom.Storage;
 using Mallenom.Verify;
 using Recar2.Controls;

@@ -88,6 +88,7 @@ namespace Recar2
             parameters.ProgramKind = ProgramKind.Core2x32;
             parameters.LicenseFileLocation = this.LicenseFileLocation;
 
+            parameters.UseIntegratedLogSubsystem = this.UseIntegratedLogSubsystem;
             parameters.LogDirectory = this.LogDirectory;
             // A null or blank log directory falls back to the profile's logs directory, which is
             // created if missing.

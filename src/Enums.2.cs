@@ -9,12 +9,6 @@ namespace Recar2
         Lite = 2
     }
 
-    public enum ChannelSpeed
-    {
-        Slow = 0,
-        Fast = 1
-    }
-
     [ComVisible(false)]
     public enum MovementDirection : byte
     {

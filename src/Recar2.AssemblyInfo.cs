@@ -1,6 +1,10 @@
 using System;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
+[assembly: AssemblyVersion(Rev.Major + "." + Rev.Minor + "." + Rev.Build + "." + Rev.Revision)]
+[assembly: AssemblyInformationalVersion(Rev.Major + "." + Rev.Minor + "." + Rev.Build + "." + Rev.Revision + "-" + Rev.Configuration + "+" + Rev.Hash)]
+[assembly: InternalsVisibleTo("Recar2.Core.Tests")]
 [assembly: Recar2.AssemblyTimeStamp("16.11.2019 17:16:34","07.11.2019 18:20:17")]
 
 namespace Recar2

@@ -3,7 +3,6 @@
 using System;
 using System.Runtime.InteropServices;
 using JetBrains.Annotations;
-using Mallenom.Properties;
 using Mallenom.Setup.Controls;
 using Mallenom.Setup.Settings;
 using Mallenom.Verify;

@@ -146,6 +146,25 @@ namespace Recar2
         }
 
         /// <summary>
+        /// Registers the settings of each algorithm of the channel's process unit and video
+        /// processing, and keeps the recognition settings that Apply pushes into the channel's
+        /// stencil algorithm.
+        /// </summary>
+        private void RegisterChannelProcessUnitSettings(VideoChannel channel)
+        {
+            if (channel.ProcessUnit?.Algorithms != null)
+                foreach (var alg in channel.ProcessUnit.Algorithms)
+                    RegisterAlgSettings(alg, channel.Id);
+
+            foreach (var process in channel.VideoProcessAlgorithms)
+                if (process?.Processor != null)
+                    RegisterAlgSettings(process.Processor, channel.Id);
+
+            if (channel.ProcessUnit?.Algorithms?.RecognitionAlgorithm is RecogStencilAlg)
+                _recogSettings[channel] = new RecogStencilAlgSettings(channel.Mode);
+        }
+
+        /// <summary>
         /// Skips algorithms that expose no settings. Any earlier registration under the same
         /// namespace is removed first so registering again does not duplicate entries; a failure
         /// while removing is only logged. Example namespace for channel 2:

@@ -2,8 +2,7 @@ using Recar2.Algorithms;
 using System;
 using System.Drawing;
 using System.Globalization;
-using Dalledor.Setup.Settings;
-using Recar2.ProcessUnit;
+using Mallenom.Setup.Settings;
 using Recar2.RFM;
 
 

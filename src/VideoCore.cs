@@ -12,7 +12,6 @@ using Mallenom.Video;
 using Mallenom.Imaging;
 using Mallenom.Diagnostics;
 using Mallenom.Algorithms;
-using Mallenom.IPL;
 using Recar2.Algorithms;
 
 namespace Recar2
@@ -89,7 +88,7 @@ namespace Recar2
             throw new NotSupportedException();
         }
 
-        public void StopVideoRecord(IManualVideoRecordInfo recordInfo)
+        public void StopVideoRecord(Recar2.DVR.VideoCompression.ManualVideoRecordInfo recordInfo)
         {
             throw new NotSupportedException();
         }

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using System.Windows.Forms;
 using Recar2.Algorithms;
-using Recar2.Controls.Forms.StencilMarkup;
 
 namespace Recar2.Com
 {
@@ -67,6 +66,9 @@ namespace Recar2.Com
         void SetSettingValue(String section, String name, object value);		
 	}
 
+	/// <summary>
+	/// Event delegate for COM clients; the IRecarSolution it passes stays usable after the call.
+	/// </summary>
 	[ComVisible(false)]
 	[UnmanagedFunctionPointer(CallingConvention.StdCall)]
 	public delegate void NumberRecognizedHandler([In][MarshalAs(UnmanagedType.IDispatch)] IRecarSolution solution);

@@ -5,14 +5,9 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using Mallenom;
-using Mallenom.Configuration;
 using Mallenom.Diagnostics;
 using Mallenom.Diagnostics.Logs;
-using Mallenom.Diagnostics.Logs.Appenders;
-using Mallenom.Exceptions;
 using Mallenom.Imaging;
-using Mallenom.Interfaces;
-using Mallenom.Ipl;
 using Mallenom.Video;
 
 using Image = Mallenom.Imaging.Image;

@@ -3,6 +3,7 @@ namespace Recar2.Com
     using System;
     using System.Runtime.InteropServices;
     using Mallenom;
+    using Verify = Mallenom.Verify;
     using Mallenom.Setup;
     using Mallenom.Video;
 

@@ -7,6 +7,7 @@ namespace Recar2.Com
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
     using Mallenom;
+    using Verify = Mallenom.Verify;
     using Mallenom.Diagnostics;
     using Mallenom.Diagnostics.Logs;
     using Mallenom.Imaging;

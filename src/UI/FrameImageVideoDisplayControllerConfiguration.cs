@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using Mallenom;
+using Verify = Mallenom.Verify;
 using Mallenom.Storage;
 using Mallenom.Imaging;
 

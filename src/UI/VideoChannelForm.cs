@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using Mallenom;
+using Verify = Mallenom.Verify;
 using Mallenom.Windows.Forms;
 using Mallenom.Imaging;
 using Mallenom.Diagnostics;
