@@ -4,6 +4,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using log4net.Appender;
 using log4net.Core;
@@ -46,6 +47,7 @@ namespace Mallenom.Diagnostics.Logs
         /// <summary>
         /// The log named after the class that calls this.
         /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static ILog GetCurrentClassLog()
         {
             return GetLog(new StackFrame(1, false).GetMethod().DeclaringType);
