@@ -27,12 +27,6 @@ namespace Mallenom.Video
     public interface IVideoSource
     {
         VideoSourceState State { get; }
-        IImageMatrix CurrentMatrix { get; }
-        event EventHandler<MatrixUpdatedEventArgs> MatrixUpdated;
-        void Open();
-        void Close();
-        void Start();
-        void Stop();
     }
 
     public interface IVideoSourceProvider
