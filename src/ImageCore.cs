@@ -49,20 +49,18 @@ namespace Recar2
         }
 
         /// <summary>
-        /// Only one call per channel may run at a time; a second one throws. The busy check and the
-        /// insert are separate steps, so two callers that arrive at the same moment can both get
-        /// through. After recognition the call waits until at least ImageProcessMinDuration has
+        /// Only one call per channel may run at a time; a second one throws. The busy mark is taken
+        /// in one step, so of two callers that arrive at the same moment only one gets through.
+        /// After recognition the call waits until at least ImageProcessMinDuration has
         /// passed since the previous call on the channel, which spreads calls out.
         /// </summary>
         public IReadOnlyCollection<PlateNumber> ProcessImage(IImageMatrix matrix, CancellationToken cancellationToken,
             int channelNum = 0)
         {
-            Argument.IsFalse(_isBusyProcessImageChannel.ContainsKey(channelNum), "channelNum",
-                "Канал занят обработкой изображения.");
-
             // Marks the channel busy; the finally block always clears the mark, including after a
             // limit rejection or an exception.
-            _isBusyProcessImageChannel.AddOrUpdate(channelNum, false, (i, b) => b);
+            Argument.IsTrue(_isBusyProcessImageChannel.TryAdd(channelNum, false), "channelNum",
+                "Канал занят обработкой изображения.");
             var limiter = GetLimiter(channelNum);
 
             var durationSync = GetDurationSync(channelNum);

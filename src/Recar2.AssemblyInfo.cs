@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
@@ -30,8 +31,10 @@ namespace Recar2
 
         public AssemblyTimeStampAttribute(string compileDate, string commitDate)
         {
-            CompileTimeStamp = DateTime.TryParse(compileDate, out DateTime dt) ? dt : (DateTime?)null;
-            CommitTimeStamp = DateTime.TryParse(commitDate, out dt) ? dt : (DateTime?)null;
+            CompileTimeStamp = DateTime.TryParseExact(compileDate, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture,
+                DateTimeStyles.None, out DateTime dt) ? dt : (DateTime?)null;
+            CommitTimeStamp = DateTime.TryParseExact(commitDate, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture,
+                DateTimeStyles.None, out dt) ? dt : (DateTime?)null;
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Recar2.Com
         }
 
         /// <summary>
-        /// Empty when image storage is off; otherwise the path of the stored JPEG.
+        /// Empty when image storage is off or the image could not be saved; otherwise the path of the stored JPEG.
         /// </summary>
         public string ImageFileName { get; }
 

@@ -330,12 +330,10 @@ namespace Recar2.Com
 
                 try
                 {
-                    // Show is modeless, so the using block disposes the form right away; the error
-                    // is still rethrown to the caller.
-                    using (ExceptionForm errorForm = new ExceptionForm(exception))
-                    {
-                        errorForm.Show();
-                    }
+                    // Show is modeless, and the form disposes itself when the user closes it; the
+                    // error is still rethrown to the caller.
+                    ExceptionForm errorForm = new ExceptionForm(exception);
+                    errorForm.Show();
                 }
                 catch (Exception inferiorEx)
                 {
@@ -466,8 +464,8 @@ namespace Recar2.Com
         [ComVisible(true)]
         public void ShowLogForm()
         {
-            // Only one log window at a time; a second call does nothing.
-            if (this._logForm != null)
+            // Only one log window at a time; a second call does nothing while it is open.
+            if (this._logForm != null && !this._logForm.IsDisposed)
             {
                 return;
             }
@@ -668,9 +666,10 @@ namespace Recar2.Com
         #region Methods
 
         /// <summary>
-        /// Never throws: an empty matrix is silently skipped, and errors are only logged.
+        /// Never throws: an empty matrix is silently skipped, and errors are only logged; returns
+        /// whether the file was written.
         /// </summary>
-        internal static void SaveMatrix(string filename, IImageMatrix matrix)
+        internal static bool SaveMatrix(string filename, IImageMatrix matrix)
         {
             // Resets the JPEG default first, so a file that is not .bmp always gets JPEG, even
             // after an earlier .bmp save.
@@ -679,7 +678,7 @@ namespace Recar2.Com
             {
                 if (matrix == null || matrix.IsEmpty || matrix.Height <= 0 || matrix.Width <= 0)
                 {
-                    return;
+                    return false;
                 }
 
                 // The choice is made by extension only: ".bmp" in any case picks BMP, anything
@@ -708,12 +707,15 @@ namespace Recar2.Com
                 if (CompressMatrix.Compressor != null)
                 {
                     CompressMatrix.Compressor.SaveToFile(filename, matrix);
+                    return true;
                 }
             }
             catch (Exception ex)
             {
                 Log.Error("Save image fail.", ex);
             }
+
+            return false;
         }
 
         private void CheckInitialized()
@@ -754,13 +756,16 @@ namespace Recar2.Com
                         args.Number.Text,
                         args.Channel.Id + 1));
 
-                    SaveMatrix(imageFileName, args.Matrix);
+                    if (!SaveMatrix(imageFileName, args.Matrix))
+                    {
+                        imageFileName = string.Empty;
+                    }
                 }
                 catch (Exception ex)
                 {
-                    // An image that fails to save still lets callers be notified; imageFileName
-                    // then keeps the path it was given.
+                    // An image that fails to save still lets callers be notified, with no path.
                     Log.Error("Error saving image.", ex);
+                    imageFileName = string.Empty;
                 }
             }
 
