@@ -128,7 +128,7 @@ namespace Recar2
         public void SaveSettings()
         {
             // Same path rule as in LoadSettings, so a save and a later load use the same file.
-            var path = FileNameGenerator.FromAssemblyLocation(this._initializationParameters.ActiualConfigFilename);
+            var path = FileNameGenerator.FromAssemblyLocation(this._initializationParameters.ActualConfigFilename);
 
             var dir = Path.GetDirectoryName(path);
             
@@ -190,7 +190,7 @@ namespace Recar2
         /// </summary>
         public void LoadSettings()
         {
-            var path = FileNameGenerator.FromAssemblyLocation(this._initializationParameters.ActiualConfigFilename);
+            var path = FileNameGenerator.FromAssemblyLocation(this._initializationParameters.ActualConfigFilename);
 
             // A missing file is not an error: the kernel keeps its current settings.
             if (File.Exists(path))

@@ -27,7 +27,7 @@ namespace Recar2
         /// Path actually used for the configuration, resolved by SaveTo; it stays null until SaveTo
         /// runs.
         /// </summary>
-        internal String ActiualConfigFilename { get; private set; }
+        internal String ActualConfigFilename { get; private set; }
 
         /// <summary>
         /// Имя файла дополнительных лицензий.
@@ -69,20 +69,20 @@ namespace Recar2
             profile.RegisterDirectory("logs", ApplicationProfileDirectoryUsage.Logs);
 
             // A null or blank name falls back to "recar2.cfg" in the profile's configs directory.
-            this.ActiualConfigFilename = this.ConfigFilename;
-            if (string.IsNullOrWhiteSpace(this.ActiualConfigFilename))
+            this.ActualConfigFilename = this.ConfigFilename;
+            if (string.IsNullOrWhiteSpace(this.ActualConfigFilename))
             {
                 IApplicationProfileDirectory configsDir = profile.Directories
                     .First(d => d.Usage == ApplicationProfileDirectoryUsage.Configs);
                 configsDir.EnsureExists();
 
-                this.ActiualConfigFilename = Path.Combine(configsDir.FullPath, "recar2.cfg");
+                this.ActualConfigFilename = Path.Combine(configsDir.FullPath, "recar2.cfg");
             }
 
             // A relative name is resolved against the assembly location, not against the current
             // working directory.
-            if (!Path.IsPathRooted(this.ActiualConfigFilename))
-                this.ActiualConfigFilename = Mallenom.Diagnostics.FileNameGenerator.FromAssemblyLocation(this.ActiualConfigFilename);
+            if (!Path.IsPathRooted(this.ActualConfigFilename))
+                this.ActualConfigFilename = Mallenom.Diagnostics.FileNameGenerator.FromAssemblyLocation(this.ActualConfigFilename);
 
             // The program kind is fixed here and is not taken from the caller.
             parameters.ProgramKind = ProgramKind.Core2x32;

@@ -28,7 +28,7 @@ namespace Recar2
         /// <summary>
         /// One limiter per channel, created on first use and kept afterwards.
         /// </summary>
-        private readonly ConcurrentDictionary<int, ImageProcessLimiter> _isLimitProcessImageChannel =
+        private readonly ConcurrentDictionary<int, ImageProcessLimiter> _processImageChannelLimiters =
             new ConcurrentDictionary<int, ImageProcessLimiter>();
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Recar2
         {
             // AddOrUpdate keeps an existing limiter, but it still constructs a new
             // ImageProcessLimiter on every call and then discards it.
-            return _isLimitProcessImageChannel.AddOrUpdate(channelNum,
+            return _processImageChannelLimiters.AddOrUpdate(channelNum,
                 new ImageProcessLimiter(TimeInterval, ImageCountLimit), (i, limiter) => limiter);
         }
 

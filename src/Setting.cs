@@ -23,8 +23,8 @@ namespace Recar2
 		public event EventHandler StepChanged;
 		
 		private T _value;
-		private readonly Func<T> _f1;
-		private readonly Action<T> _a1;
+		private readonly Func<T> _getter;
+		private readonly Action<T> _setter;
 
 		public T Minimum { get; private set; }
 
@@ -36,14 +36,14 @@ namespace Recar2
 		/// </summary>
 		public T Value
 		{
-			get { return _f1 == null ? _value : _f1(); }
+			get { return _getter == null ? _value : _getter(); }
 			set
 			{
 				// Throws before any write when the setting is read-only, so neither the setter nor
 				// the field changes.
 				State.IsFalse(ReadOnly, "Setting is read-only.");
-				if (_a1 != null)
-					_a1(value);
+				if (_setter != null)
+					_setter(value);
 				else
 					_value = value;
 			}
@@ -56,13 +56,13 @@ namespace Recar2
 
 		#region Constructors
 
-		internal Setting(string name, T minimum, T maximum, T @default, Func<T> f, Action<T> a)
+		internal Setting(string name, T minimum, T maximum, T @default, Func<T> getter, Action<T> setter)
 			: base(name, name, null, false, @default)
 		{
 			Minimum = minimum;
 			Maximum = maximum;
-			_f1 = f;
-			_a1 = a;
+			_getter = getter;
+			_setter = setter;
 		}
 
 		#endregion

@@ -146,22 +146,22 @@ namespace Recar2
             Mallenom.Algorithms.AlgParamAttribute attr)
         {
             IGeneralSetting setting = null;
-            var listType = prop.PropertyType;
-            if (listType.IsEnum)
+            var propertyType = prop.PropertyType;
+            if (propertyType.IsEnum)
             {
                 // The enum type is only known at run time, so the generic setting and storage are
                 // built through reflection; GetConstructor returns null if the signature does not
                 // match.
-                var ctor1 = typeof(EnumSetting<>).MakeGenericType(listType).GetConstructor(new[]
-                    {typeof (ISettingValueStorage<>).MakeGenericType(listType), typeof (string), typeof (string), typeof (SettingCategory), typeof (bool), listType});
-                var ctor2 = typeof(PropertySettingValueStorage<>).MakeGenericType(listType).GetConstructor(new[]
+                var ctor1 = typeof(EnumSetting<>).MakeGenericType(propertyType).GetConstructor(new[]
+                    {typeof (ISettingValueStorage<>).MakeGenericType(propertyType), typeof (string), typeof (string), typeof (SettingCategory), typeof (bool), propertyType});
+                var ctor2 = typeof(PropertySettingValueStorage<>).MakeGenericType(propertyType).GetConstructor(new[]
                     {typeof (object), typeof (PropertyInfo)});
                 setting =
                     (IGeneralSetting)
                         ctor1.Invoke(new[] {ctor2.Invoke(new object[] {obj, prop}), prop.Name, 
                             attr.DisplayName, SettingCategory.Default, false, attr.DefaultValue});
             }
-            else if (listType == typeof (int))
+            else if (propertyType == typeof (int))
             {
                 // Missing or unconvertible limits fall back to the full range of the type, e.g. an
                 // int property with no MaxValue gets int.MaxValue.
@@ -173,7 +173,7 @@ namespace Recar2
             }
             // Not an else-if, so an int or enum result is kept only because the chain below
             // matches none of those types and leaves setting untouched.
-            if (listType == typeof (short))
+            if (propertyType == typeof (short))
             {
                 var min = Unbox(attr.MinValue, short.MinValue);
                 var max = Unbox(attr.MaxValue, short.MaxValue);
@@ -181,7 +181,7 @@ namespace Recar2
                 setting = new ShortSetting(new PropertySettingValueStorage<short>(obj, prop), prop.Name,
                     attr.DisplayName, SettingCategory.Default, false, "{0}", min, max, 1, def, false);
             }
-            else if (listType == typeof (byte))
+            else if (propertyType == typeof (byte))
             {
                 var min = Unbox(attr.MinValue, (byte) 0);
                 var max = Unbox(attr.MaxValue, (byte) 255);
@@ -189,7 +189,7 @@ namespace Recar2
                 setting = new ByteSetting(new PropertySettingValueStorage<byte>(obj, prop), prop.Name,
                     attr.DisplayName, SettingCategory.Default, false, "{0}", min, max, 1, def, false);
             }
-            else if (listType == typeof (float))
+            else if (propertyType == typeof (float))
             {
                 var min = Unbox(attr.MinValue, float.MinValue);
                 var max = Unbox(attr.MaxValue, float.MaxValue);
@@ -198,7 +198,7 @@ namespace Recar2
                 setting = new FloatSetting(new PropertySettingValueStorage<float>(obj, prop), prop.Name,
                     attr.DisplayName, SettingCategory.Default, false, "{0}", min, max, 1, def, false);
             }
-            else if (listType == typeof (double))
+            else if (propertyType == typeof (double))
             {
                 var min = Unbox(attr.MinValue, double.MinValue);
                 var max = Unbox(attr.MaxValue, double.MaxValue);
@@ -206,7 +206,7 @@ namespace Recar2
                 setting = new DoubleSetting(new PropertySettingValueStorage<double>(obj, prop), prop.Name,
                     attr.DisplayName, SettingCategory.Default, false, "{0}", min, max, 1, def, false);
             }
-            else if (listType == typeof (bool))
+            else if (propertyType == typeof (bool))
             {
                 var def = Unbox(attr.DefaultValue, false);
                 setting = new BooleanSetting(new PropertySettingValueStorage<bool>(obj, prop), prop.Name,

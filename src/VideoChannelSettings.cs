@@ -26,7 +26,7 @@ namespace Recar2
         readonly DecisionAlgSettings _decisionAlgSettings;
         readonly ProcessRfmUnitConfiguration _processUnitConfiguration;
 
-        #region Properities
+        #region Properties
 
         public Setting<SizeF> MinPlateSize { get; }
         public Setting<SizeF> MaxPlateSize { get; }
@@ -127,7 +127,7 @@ namespace Recar2
             _channel = channel;
             _repository = repository;
 
-            #region Ininitialize Settings
+            #region Initialize Settings
 
             // A stencil plate channel gets no settings at all, so every property and backing field
             // stays null for it; callers must not read them on such a channel.
@@ -140,11 +140,11 @@ namespace Recar2
 
                 // Registration key is per channel, for example channel Id 3 gives
                 // "Kernel.VideoChannel3.ProcessUnit".
-                var narespace = string.Format(CultureInfo.InvariantCulture, "Kernel.VideoChannel{0}.ProcessUnit",
+                var nameSpace = string.Format(CultureInfo.InvariantCulture, "Kernel.VideoChannel{0}.ProcessUnit",
                     channel.Id);
-                RegisterProcessUnitSettings(narespace);
-                RegisterConvenientSettings(narespace, _convenientAlgSettings);
-                RegisterDecisonSettings(narespace, _decisionAlgSettings);
+                RegisterProcessUnitSettings(nameSpace);
+                RegisterConvenientSettings(nameSpace, _convenientAlgSettings);
+                RegisterDecisionSettings(nameSpace, _decisionAlgSettings);
 
                 // Range is 0 to 1 in both axes, so the stored size is read as a fraction of the
                 // image.
@@ -436,7 +436,7 @@ namespace Recar2
         /// "Kernel.VideoChannel3.ProcessUnit.DecisionAlg". Nothing is registered when the decision
         /// algorithm is not a DecisionAlgAdapter.
         /// </summary>
-        void RegisterDecisonSettings(string nameSpace, DecisionAlgSettings settings)
+        void RegisterDecisionSettings(string nameSpace, DecisionAlgSettings settings)
         {
             var decisionAlgAdapter = _channel.ProcessUnit.DecisionAlg as DecisionAlgAdapter;
 

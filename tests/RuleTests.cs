@@ -179,13 +179,13 @@ namespace Recar2.Tests
             var kernel = new KernelInitializationParameters();
             var relative = new ImageCoreInitializationParameters { ConfigFilename = "relative.cfg", LogDirectory = "/var/tmp" };
             relative.SaveTo(kernel);
-            Assert.Equal(FileNameGenerator.FromAssemblyLocation("relative.cfg"), relative.ActiualConfigFilename);
+            Assert.Equal(FileNameGenerator.FromAssemblyLocation("relative.cfg"), relative.ActualConfigFilename);
             Assert.Equal("/var/tmp", kernel.LogDirectory);
 
             var profile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Mallenom", "Recar2.Core");
             var blank = new ImageCoreInitializationParameters { ConfigFilename = " " };
             blank.SaveTo(kernel);
-            Assert.Equal(Path.Combine(profile, "configs", "recar2.cfg"), blank.ActiualConfigFilename);
+            Assert.Equal(Path.Combine(profile, "configs", "recar2.cfg"), blank.ActualConfigFilename);
             Assert.Equal(Path.Combine(profile, "logs"), kernel.LogDirectory);
             Assert.True(Directory.Exists(kernel.LogDirectory));
         }

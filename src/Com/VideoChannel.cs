@@ -18,24 +18,21 @@ namespace Recar2.Com
     {
         private readonly VideoCore _core;
 
-        /// <summary>
-        /// The identifier starts with a non-Latin letter "с"; keep the spelling when you edit it.
-        /// </summary>
-        private readonly Recar2.VideoChannel _сhannel;
+        private readonly Recar2.VideoChannel _channel;
 
-        internal VideoChannel(VideoCore core, Recar2.VideoChannel сhannel)
+        internal VideoChannel(VideoCore core, Recar2.VideoChannel channel)
         {
             Verify.Argument.IsNotNull(core, "core");
-            Verify.Argument.IsNotNull(сhannel, "channel");
+            Verify.Argument.IsNotNull(channel, "channel");
             this._core = core;
-            this._сhannel = сhannel;
+            this._channel = channel;
         }
 
         public string Name
         {
             get
             {
-                return this._сhannel.ChannelName;
+                return this._channel.ChannelName;
             }
         }
 
@@ -43,7 +40,7 @@ namespace Recar2.Com
         {
             get
             {
-                return this._сhannel.Id;
+                return this._channel.Id;
             }
         }
 
@@ -51,7 +48,7 @@ namespace Recar2.Com
         {
             get
             {
-                return this._сhannel.IsWorking;
+                return this._channel.IsWorking;
             }
         }
 
@@ -59,50 +56,50 @@ namespace Recar2.Com
         {
             get
             {
-                return this._сhannel.IsProcess;
+                return this._channel.IsProcess;
             }
 
             set
             {
-                this._сhannel.IsProcess = value;
+                this._channel.IsProcess = value;
             }
         }
 
         public void Start()
         {
-            this._сhannel.Start();
+            this._channel.Start();
         }
 
         public void Stop()
         {
-            this._сhannel.Stop();
+            this._channel.Stop();
         }
 
         public void SaveCurrentImage(string filename)
         {
             // Unlike MakeImageSnapshot, this uses the matrix's own Save, so errors reach the
             // caller.
-            this._сhannel.GetCurrentMatrixSnapshot().Save(filename);
+            this._channel.GetCurrentMatrixSnapshot().Save(filename);
         }
 
         public void SetMotionState(bool state)
         {
-            this._сhannel.SetMotionState(state);
+            this._channel.SetMotionState(state);
         }
 
         public void SetVideoSource()
         {
-            this._сhannel.SetVideoSource(this._core.VideoManager.GetVideoSourceProvider<VideoSourceProvider>());
+            this._channel.SetVideoSource(this._core.VideoManager.GetVideoSourceProvider<VideoSourceProvider>());
         }
 
         public void DispatchVideoFrame(int format, long data, int stride, int width, int height)
         {
-            (this._сhannel.VideoSource as DispatchVideoSource)?.DispatchData(format, (IntPtr)data, stride, width, height);
+            (this._channel.VideoSource as DispatchVideoSource)?.DispatchData(format, (IntPtr)data, stride, width, height);
         }
 
         public void SetupAlgs()
         {
-            this._core.ShowAlgsSetupForm(null, this._сhannel);
+            this._core.ShowAlgsSetupForm(null, this._channel);
         }
 
         public void SetupVideoSource()
@@ -110,7 +107,7 @@ namespace Recar2.Com
             // Any failure, including a missing provider, is swallowed and no form is shown.
             try
             {
-                ISetupControl control = this._сhannel.VideoSourceInfo.Provider.CreateSetupControl(this._сhannel.VideoSource);
+                ISetupControl control = this._channel.VideoSourceInfo.Provider.CreateSetupControl(this._channel.VideoSource);
                 if (control == null)
                 {
                     return;
@@ -128,7 +125,7 @@ namespace Recar2.Com
 
         public void SetupTransformation()
         {
-            this._core.SetupTransformation(this._сhannel, null);
+            this._core.SetupTransformation(this._channel, null);
         }
     }
 }

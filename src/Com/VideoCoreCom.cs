@@ -335,9 +335,9 @@ namespace Recar2.Com
                     ExceptionForm errorForm = new ExceptionForm(exception);
                     errorForm.Show();
                 }
-                catch (Exception inferiorEx)
+                catch (Exception formException)
                 {
-                    Log.Error("Форма с ошибкой не может быть показана.", inferiorEx);
+                    Log.Error("Форма с ошибкой не может быть показана.", formException);
                 }
 
                 throw;
@@ -546,7 +546,7 @@ namespace Recar2.Com
             // Layout written: VideoCoreCom/Parameters holds the image-storage options and the form
             // data, then the core settings sit beside it. LoadSettings reads it in the same shape.
             XmlDataFormat.SerializeTo(
-                FileNameGenerator.FromAssemblyLocation(this._initializationParameters.ActiualConfigFilename),
+                FileNameGenerator.FromAssemblyLocation(this._initializationParameters.ActualConfigFilename),
                 writer =>
                     {
                         var recarDeviceStorage = writer.BeginChildObject("VideoCoreCom");
@@ -571,7 +571,7 @@ namespace Recar2.Com
         {
             this.CheckInitialized();
 
-            string settingsFile = FileNameGenerator.FromAssemblyLocation(this._initializationParameters.ActiualConfigFilename);
+            string settingsFile = FileNameGenerator.FromAssemblyLocation(this._initializationParameters.ActualConfigFilename);
             // A missing file is skipped without error, so the current values stay.
             if (File.Exists(settingsFile))
             {

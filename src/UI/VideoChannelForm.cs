@@ -20,7 +20,7 @@ namespace Recar2.UI {
     private bool _windowLocked;
     private bool _mouseButtonPressed;
     private FrameImageVideoDisplayController _displayController;
-    private readonly FrameImageVideoDisplayControllerConfiguration _displayControllerConfguration;
+    private readonly FrameImageVideoDisplayControllerConfiguration _displayControllerConfiguration;
 
     private System.ComponentModel.IContainer components = null;
 
@@ -29,7 +29,7 @@ namespace Recar2.UI {
       _videoChannel = videoChannel;
       // This must run first because it sets ClientSize, and the image copies ClientSize below.
       InitializeComponent();
-      _displayControllerConfguration = new FrameImageVideoDisplayControllerConfiguration();
+      _displayControllerConfiguration = new FrameImageVideoDisplayControllerConfiguration();
       FrameImage image = new FrameImage();
       image.FastDraw = false;
       image.SizeMode = ImageSizeMode.ZoomToFit;
@@ -78,8 +78,8 @@ namespace Recar2.UI {
           int height = positionStorage.TryReadAttribute("Height", 288);
           SetBounds(x, y, width, height);
         }
-        _displayControllerConfguration.Load(storage);
-        _displayControllerConfguration.ApplyTo(_displayController);
+        _displayControllerConfiguration.Load(storage);
+        _displayControllerConfiguration.ApplyTo(_displayController);
       }
     }
 
@@ -96,8 +96,8 @@ namespace Recar2.UI {
       positionStorage.WriteAttribute("Width", Width);
       positionStorage.WriteAttribute("Height", Height);
       storage.EndChildObject(positionStorage);
-      _displayControllerConfguration.FetchFrom(_displayController);
-      _displayControllerConfguration.Save(storage);
+      _displayControllerConfiguration.FetchFrom(_displayController);
+      _displayControllerConfiguration.Save(storage);
       writer.EndChildObject(storage);
     }
 
