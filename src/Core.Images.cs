@@ -37,8 +37,7 @@ namespace Recar2
             // Starts from the channel's default context and replaces its image sources, so the
             // form shows only the given matrix.
             var context = channel.CreateDefaultCaptureAreaAndPlateSizeSetupContext();
-            var mtx2IsrcFact = new ImageMatrixAsImageSourceFactory(matrix);
-            context.ImageSourceFactories = new IImageSourceFactory[] { mtx2IsrcFact };
+            context.ImageSourceFactories = new IImageSourceFactory[] { new ImageMatrixAsImageSourceFactory(matrix) };
 
             return channel.SetupCaptureAreaAndPlateSize(context, owner);
         }

@@ -82,8 +82,7 @@ namespace Recar2
             finally
             {
                 durationSync?.Dispose();
-                bool b;
-                _isBusyProcessImageChannel.TryRemove(channelNum, out b);
+                _isBusyProcessImageChannel.TryRemove(channelNum, out _);
             }
         }
 
@@ -173,8 +172,8 @@ namespace Recar2
             private readonly ManualResetEventSlim _slim;
 
             /// <summary>
-            /// A one-shot timer, because the period is -1: the event is set once after duration
-            /// milliseconds.
+            /// A one-shot timer, because the period is Timeout.Infinite: the event is set once after
+            /// duration milliseconds.
             /// </summary>
             public DurationSync(long duration)
             {
@@ -182,7 +181,7 @@ namespace Recar2
                 _timer = new Timer(state =>
                 {
                     _slim.Set();
-                }, null, duration, -1);
+                }, null, duration, Timeout.Infinite);
             }
 
             public void Dispose()

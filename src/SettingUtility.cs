@@ -183,8 +183,8 @@ namespace Recar2
             }
             else if (propertyType == typeof (byte))
             {
-                var min = Unbox(attr.MinValue, (byte) 0);
-                var max = Unbox(attr.MaxValue, (byte) 255);
+                var min = Unbox(attr.MinValue, byte.MinValue);
+                var max = Unbox(attr.MaxValue, byte.MaxValue);
                 var def = Unbox(attr.DefaultValue, (byte)0);
                 setting = new ByteSetting(new PropertySettingValueStorage<byte>(obj, prop), prop.Name,
                     attr.DisplayName, SettingCategory.Default, false, "{0}", min, max, 1, def, false);

@@ -53,8 +53,7 @@ namespace Recar2
 
             if (!_channelSettings.TryGetValue(id, out settings))
             {
-                var chanel = _kernel.VideoChannels.Single(c => c.Id == id);
-                settings = new VideoChannelSettings(chanel, Repository);
+                settings = new VideoChannelSettings(_kernel.VideoChannels.Single(c => c.Id == id), Repository);
                 _channelSettings.Add(id, settings);
             }
 

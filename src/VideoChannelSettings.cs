@@ -157,8 +157,8 @@ namespace Recar2
                         if (_convenientAlgSettings.RealZone1.Width > 1 || _convenientAlgSettings.RealZone1.Height > 1)
                             return ConvenientMatrixPreparationConfiguration.Defaults.RealZone1.Size;
                         else
-                            return new SizeF((float) _convenientAlgSettings.RealZone1.Width,
-                                (float) _convenientAlgSettings.RealZone1.Height);
+                            return new SizeF(_convenientAlgSettings.RealZone1.Width,
+                                _convenientAlgSettings.RealZone1.Height);
                     }, (v) =>
                     {
                         // Only the size is replaced; X and Y of the zone are kept as they were.
@@ -174,8 +174,8 @@ namespace Recar2
                         if (_convenientAlgSettings.RealZone2.Width > 1 || _convenientAlgSettings.RealZone2.Height > 1)
                             return ConvenientMatrixPreparationConfiguration.Defaults.RealZone2.Size;
                         else
-                            return new SizeF((float) _convenientAlgSettings.RealZone2.Width,
-                                (float) _convenientAlgSettings.RealZone2.Height);
+                            return new SizeF(_convenientAlgSettings.RealZone2.Width,
+                                _convenientAlgSettings.RealZone2.Height);
                     }, (v) =>
                     {
                         _convenientAlgSettings.RealZone2 = new RectangleF(_convenientAlgSettings.RealZone2.X,
